@@ -354,7 +354,7 @@ namespace GALLANIX.WebServer.Controllers
             PlanSubtype subType = !isPlan ? GetConvertParameter<PlanSubtype>("subType", nameof(GetPlanEntity)) :
                                                   GetConvertParameter<PlanSubtype>("subType", PlanSubtype.DefaultSubtype, nameof(GetPlanEntity));
 
-            int intPlanId = GetConvertParameter<int>("planId", isPlan ? planId : "0");
+            int intPlanId = isPlan ? GetConvertParameter<int>("planId", nameof(GetPlanEntity)) : 0;
 
             ListPropertyLevels levelOfProperties = GetConvertParameter<ListPropertyLevels>("propertyLevel", ListPropertyLevels.PlusTwo, nameof(GetPlanEntity));
             ProcessingInfoBase processingInfoBase = null;
@@ -377,7 +377,7 @@ namespace GALLANIX.WebServer.Controllers
             else
             {
                 // Any other entityId must convert to a PlanEntities member.
-                PlanEntities entityID = GetConvertParameter<PlanEntities>("entityId", nameof(GetPlanEntity));
+                PlanEntities entityID = ConvertParameter<PlanEntities>("entityId", entityId, default, nameof(GetPlanEntity));
                 processingInfoBase = new CVEdgePlanV2().GetPlanEntity(entityID, intPlanId, planClass, type, subType, levelOfProperties, ref error);
             }
 
@@ -784,8 +784,9 @@ namespace GALLANIX.WebServer.Controllers
         [HttpPut("/Plan/{planId}/sla")]
         public IActionResult UpdatePlanV2(int planId, [FromBody] UpdatePlanReq request)
         {
-            // The route id is authoritative. The body is filled in or checked against it below.
-            planId = GetConvertParameter<int>("planId", nameof(UpdatePlanV2));
+            // The route id is authoritative when the route has one. The body is filled in or
+            // checked against it below.
+            planId = GetConvertParameter<int>("planId", planId, nameof(UpdatePlanV2));
 
 
             // A body without summary or plan gets one built around the route id, so component
