@@ -18,13 +18,13 @@ namespace GALLANIX.WebServer.Handlers
         /// <param name="errorCode">error code of the answer.</param>
         /// <param name="message">error message.</param>
         /// <param name="inner">exception that caused this one.</param>
-        /// <param name="callerName">context information of the caller.</param>
+        /// <param name="callerName">context information of the caller, kept as the Source.</param>
         public HandlerException(HttpStatusCode statusCode, int errorCode, string message, Exception inner, string callerName)
             : base(message, inner)
         {
             StatusCode = statusCode;
             ErrorCode = errorCode;
-            CallerName = callerName;
+            Source = callerName;
         }
 
         /// <summary>
@@ -42,9 +42,6 @@ namespace GALLANIX.WebServer.Handlers
 
         /// <summary>Error code of the answer.</summary>
         public int ErrorCode { get; }
-
-        /// <summary>Context information of the caller.</summary>
-        public string CallerName { get; }
     }
 
     /// <summary>
