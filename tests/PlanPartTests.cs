@@ -73,7 +73,7 @@ namespace WebServer.Tests
         {
             int planId = await CreatePlan("addons");
 
-            Assert.Equal(HttpStatusCode.OK, (await Send("PUT", $"/v2/plan/{planId}/Addon/Database/Action/Enable")).status);
+            await Ok("PUT", $"/v2/plan/{planId}/Addon/Database/Action/Enable");
             await Ok("PUT", $"/v2/plan/{planId}/Addon/Snap/Action/Enable", """{"engine":"x"}""");
             await Ok("PUT", $"/v2/plan/{planId}/Addon/FileSystem/Action/Enable", """{"content":{"backupContent":["Documents"]}}""");
 
