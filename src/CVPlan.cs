@@ -366,7 +366,7 @@ namespace GALLANIX.WebServer.Controllers
             {
                 // A plan without inheritance rules returns an empty InheritanceRules rather than a
                 // null body.
-                processingInfoBase = new CVEdgePlanV2().GetPlanObject(intPlanId, planClass, type, subType, levelOfProperties, ref error).inheritance ?? new InheritanceRules();
+                processingInfoBase = new CVEdgePlanV2().GetPlanObject(intPlanId, planClass, type, subType, levelOfProperties, ref error)?.inheritance ?? new InheritanceRules();
             }
             else if (String.Compare(entityId, "associations", true) == 0)
             {
@@ -381,7 +381,8 @@ namespace GALLANIX.WebServer.Controllers
                 processingInfoBase = new CVEdgePlanV2().GetPlanEntity(entityID, intPlanId, planClass, type, subType, levelOfProperties, ref error);
             }
 
-            return Ok(processingInfoBase);
+            // A plan that was not found answers with the error the lookup filled in.
+            return error.errorCode == 0 ? Ok(processingInfoBase) : NotFound(error);
         }
 
         /// <summary>

@@ -26,6 +26,7 @@ namespace WebServer.Tests
             Assert.Equal("{}", (await Ok("GET", $"/Plan/{planId}/inheritance")).ToJsonString());
             await AssertStatus(HttpStatusCode.BadRequest, "GET", $"/Plan/{planId}/summary");
             await AssertStatus(HttpStatusCode.NotFound, "GET", "/Plan/999999/alert");
+            await AssertStatus(HttpStatusCode.NotFound, "GET", "/Plan/999999/inheritance");
         }
 
         [Fact]
