@@ -90,7 +90,7 @@ namespace GALLANIX.WebServer.Handlers.Plan
         /// <returns>CreatePlanResp with every new id and name.</returns>
         public CreatePlanResp CreatePlansBundle(CreatePlansBundleReq request)
         {
-            return new CreatePlanResp() { plans = request.args.SelectMany(args => CreatePlan(args).plans).ToList() };
+            return new CreatePlanResp() { plans = request.args.SelectMany(planRequest => CreatePlan(planRequest).plans).ToList() };
         }
 
         /// <summary>
